@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using System.Timers;
+
+
+namespace TORTENOR
+{
+    class AutoLogOffService
+    {
+        public AutoLogOffService()
+        {
+
+        }
+    }    
+  
+}
