@@ -1,4 +1,3 @@
-using TORTENOR.Master_Data;
 using System;
 using System.Linq;
 using System.Windows;
