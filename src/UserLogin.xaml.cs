@@ -431,7 +431,7 @@ namespace TORTENOR {
             {
 
                 JsonConvert.SerializeObject(new user_det_apidata());
-                var urlApi = "https://applinks.example/apiLink/formulary_apipath.php";
+                var urlApi = System.Configuration.ConfigurationManager.AppSettings["ApiLinkUrl"] ?? "https://applinks.example/apiLink/formulary_apipath.php";
                 res = client1.UploadString(urlApi, json);
                 DataTable dt = new DataTable();
 
