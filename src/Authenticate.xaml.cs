@@ -143,6 +143,7 @@ namespace TORTENOR
         {
             try
             {
+                _sql.ExecuteNonQuery("CREATE TABLE IF NOT EXISTS Auth_Mas(user_name text,Mobile text,Auth_Key text,otp text)");
                 string query = "Select user_name, Mobile, Auth_Key   from Auth_Mas";
                 string TableName = "Auth_Mas";
                var res= _sql.Get_DataTable(query, TableName);

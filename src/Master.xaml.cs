@@ -2343,8 +2343,8 @@ namespace TORTENOR
         }
 
         /// <summary>
-        /// Signs out through the service with app type 2. The login view replaces this window's
-        /// content only when the reply's message matches this exact text.
+        /// Signs out through the service with app type 2. The login window replaces this one only
+        /// when the reply's message matches this exact text.
         /// </summary>
         private void Logout_Click(object sender, RoutedEventArgs e)
         {
@@ -2378,9 +2378,9 @@ namespace TORTENOR
                     // Any other message leaves the user signed in, with no notice.
                     if (returnVal == "User logout successfully")
                     {
-                        UserLogin ur = new UserLogin();
-                        ur.Visibility = Visibility.Visible;
-                        this.Content = ur;
+                        MainWindow mw = new MainWindow();
+                        mw.Show();
+                        this.Hide();
                     }
 
                 }
