@@ -88,12 +88,12 @@ namespace FormularyApi
                 case "api/exitLogin":
                     return new JsonObject { ["message"] = "User logout successfully" };
             }
-            JsonNode table = _data["tables"][path.Replace("api/", "")];
-            if (!path.StartsWith("api/") || table == null)
+            JsonNode table = path.StartsWith("api/") ? _data["tables"][path.Substring(4)] : null;
+            if (table == null)
             {
                 return null;
             }
-            return FindUser(u => u["user_id"].GetValue<int>() == Number(request["userid"])) == null ? Status(400) : table.DeepClone();
+            return UserById(request) == null ? Status(400) : table.DeepClone();
         }
 
         JsonNode UserAuth(JsonObject request)
@@ -116,7 +116,7 @@ namespace FormularyApi
 
         JsonNode UserDet(JsonObject request)
         {
-            JsonObject user = FindUser(u => u["user_id"].GetValue<int>() == Number(request["userid"]));
+            JsonObject user = UserById(request);
             if (user == null)
             {
                 return Status(400);
@@ -133,9 +133,10 @@ namespace FormularyApi
             return _data["users"].AsArray().Select(u => u.AsObject()).FirstOrDefault(match);
         }
 
-        static int Number(JsonNode value)
+        JsonObject UserById(JsonObject request)
         {
-            return value == null ? 0 : value.GetValue<int>();
+            int userid = request["userid"] == null ? 0 : request["userid"].GetValue<int>();
+            return FindUser(u => u["user_id"].GetValue<int>() == userid);
         }
 
         static JsonObject Status(int status)
