@@ -851,6 +851,7 @@ namespace TORTENOR
                 // Opening a well-known site acts as a connectivity probe. When it throws, the
                 // outer catch reports a network issue and the method returns false.
                 var stream = client.OpenRead("http://www.google.com");
+                stream.Close();
                 DataTable maxversionctrlver_exst = _sql.Get_DataTable("select coalesce(max(VersionId),0) as  VersionId from disease_mas", "disease_mas");
                 int userid = Int32.Parse(Application.Current.Properties["userid"].ToString());
                 DataTable dtsndr_profile = _sql.Get_DataTable("Select * from Profile where user_id=" + userid + "", "Profile");
@@ -940,6 +941,7 @@ namespace TORTENOR
 
                 WebClient client = new WebClient();
                 var stream = client.OpenRead("http://www.google.com");
+                stream.Close();
                 int versnctrl_exst_versionId = 0;
                 int versnctrl_versn = 0;
                 int reqchk = 0;
@@ -2861,6 +2863,7 @@ namespace TORTENOR
                 // The connectivity probe throws when offline, which leads to the "check the
                 // Network" message.
                 var stream = client.OpenRead("http://www.google.com");
+                stream.Close();
                 int i = 0;
                 int versnctrl_exst_versionId = 0;
                 int versnctrl_versn = 0;
