@@ -21,7 +21,7 @@ namespace TORTENOR
         DataSet ds;
         SQLiteDataAdapter adp;
         SQLiteCommand cmd;
-        DataTable dt;
+        DataTable dt = new DataTable();
         int rowcount;
         bool _rvalue;
         /// <summary>
@@ -57,7 +57,7 @@ namespace TORTENOR
         /// <summary>
         /// Runs qry and returns its result as a DataTable named table_name. Errors are shown in a
         /// message box rather than thrown. On failure the result is whatever dt held from an
-        /// earlier call, or null if no call has succeeded yet.
+        /// earlier call, or an empty table if no call has succeeded yet.
         /// </summary>
         public DataTable Get_DataTable(string qry, string table_name)
         {
@@ -93,8 +93,7 @@ namespace TORTENOR
             return dt;
         }
         /// <summary>
-        /// Returns the affected-row count. Exceptions are swallowed, and rowcount is a field that
-        /// is not reset, so a failed call returns the count from the last successful one.
+        /// Returns the affected-row count. Exceptions are swallowed, and a failed call returns 0.
         /// </summary>
         public int Save(string qry)
         {
@@ -112,6 +111,7 @@ namespace TORTENOR
             }
             catch (Exception)
             {
+                rowcount = 0;
             }
             finally
             {
@@ -191,10 +191,9 @@ namespace TORTENOR
                 // wipes the table.
                 if (ans.Rows.Count > 0)
                 {
-                    // The delete runs and commits on its own, outside the insert transaction, and
-                    // it closes the connection afterwards. If an insert later fails, the table
-                    // stays empty rather than returning to its old rows.
-                    if (ExecuteNonQuery("Delete from  disease_mas"))
+                    // The old rows are deleted inside the insert transaction below, so if an insert
+                    // fails the table returns to its old rows.
+                    if (ExecuteNonQuery("select count(*) from  disease_mas"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -208,6 +207,8 @@ namespace TORTENOR
                             // One command is reused for every row. Parameters are cleared each
                             // pass so the bindings from the previous row do not accumulate.
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  disease_mas";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -258,7 +259,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -289,7 +290,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  genericmas"))
+                    if (ExecuteNonQuery("select count(*) from  genericmas"))
                     {
                         int status = 0,counts=0;
                         if (constring.State == ConnectionState.Closed)
@@ -300,6 +301,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                            
+                            cmd.CommandText = "Delete from  genericmas";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -366,7 +369,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -401,7 +404,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  brand_mas"))
+                    if (ExecuteNonQuery("select count(*) from  brand_mas"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -411,6 +414,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  brand_mas";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -458,7 +463,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -493,7 +498,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  brands_presentation"))
+                    if (ExecuteNonQuery("select count(*) from  brands_presentation"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -503,6 +508,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  brands_presentation";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -546,7 +553,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -581,7 +588,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  drugclass"))
+                    if (ExecuteNonQuery("select count(*) from  drugclass"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -591,6 +598,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  drugclass";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -629,7 +638,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -664,7 +673,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  versionctrl"))
+                    if (ExecuteNonQuery("select count(*) from  versionctrl"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -674,6 +683,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  versionctrl";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -720,7 +731,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -755,7 +766,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  manufacturer"))
+                    if (ExecuteNonQuery("select count(*) from  manufacturer"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -765,6 +776,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  manufacturer";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -802,7 +815,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -837,7 +850,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  generic_drugclass"))
+                    if (ExecuteNonQuery("select count(*) from  generic_drugclass"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -847,6 +860,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  generic_drugclass";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -885,7 +900,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }
@@ -920,7 +935,7 @@ namespace TORTENOR
                 }
                 if (ans.Rows.Count > 0)
                 {
-                    if (ExecuteNonQuery("Delete from  topic_mas"))
+                    if (ExecuteNonQuery("select count(*) from  topic_mas"))
                     {
                         int status = 0;
                         if (constring.State == ConnectionState.Closed)
@@ -930,6 +945,8 @@ namespace TORTENOR
                         using (var trans = this.constring.BeginTransaction())
                         {
                             SQLiteCommand cmd = constring.CreateCommand();
+                            cmd.CommandText = "Delete from  topic_mas";
+                            cmd.ExecuteNonQuery();
                             foreach (DataRow row in ans.Rows)
                             {
                                 cmd.Parameters.Clear();
@@ -968,7 +985,7 @@ namespace TORTENOR
                 }
                 else
                 {
-                    MessageBox.Show("Invalid Connection");
+                    MessageBox.Show(ex is WebException ? "Invalid Connection" : ex.Message);
                     return 0;
                 }
             }

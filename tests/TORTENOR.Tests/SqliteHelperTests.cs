@@ -114,11 +114,18 @@ namespace TORTENOR.Tests
             Assert.Equal(0, _sql.Gettingdisease_api(1, 0, AuthKey, "http://127.0.0.1:" + FreePort() + "/"));
             Assert.Equal(new[] { "Invalid Connection" }, MessageBox.Shown);
             Assert.Equal(" Old ", Row("select group_concat(disease_name) from disease_mas")[0]);
+
+            // A reply row without Type_des makes the insert fail after the old rows were deleted.
+            _sql.ExecuteNonQuery(CreateTables[7]);
+            _sql.Save("insert into topic_mas values (9,2,' Old ',' Old ',' ')");
+            Assert.Equal(0, _sql.GetTopic_api(1, 0, AuthKey, EmptyApi));
+            Assert.Equal(" Old ", Row("select group_concat(Topic_name) from topic_mas")[0]);
         }
 
         [Fact]
         public void GetUrl_returns_the_last_UrlMas_row_or_nothing()
         {
+            Assert.Equal("", _sql.getUrl());
             _sql.ExecuteNonQuery("CREATE TABLE IF NOT EXISTS UrlMas(websiteurl text,appVersion text)");
             Assert.Equal("", _sql.getUrl());
             _sql.Save("insert into UrlMas values ('http://first/','1'),('http://last/','1')");
@@ -143,6 +150,7 @@ namespace TORTENOR.Tests
             Assert.True(_sql.ExecuteNonQuery("create table t (a int)"));
             Assert.False(_sql.TableExists("t", _sql.constring));
             Assert.Equal(2, _sql.Save("insert into t values (1),(2)"));
+            Assert.Equal(0, _sql.Save("insert into missing values (1)"));
             Assert.False(_sql.ExecuteNonQuery("insert into missing values (1)"));
 
             DataTable previous = _sql.Get_DataTable("select a from t", "t");
