@@ -57,13 +57,14 @@ namespace TORTENOR
                 InitializeComponent();
                 websiteurl = _sql.getUrl();
                 // When this returns true (the service rejected the user, or the connection failed
-                // at the status line), the login window is shown and this one hidden, but
-                // construction still runs to the end.
+                // at the status line), the login window is shown and this one hidden, and the rest
+                // of the set-up is skipped.
                 if (checkvaliduser())
                 {
                     MainWindow mw = new MainWindow();
                     mw.Show();
                     this.Hide();
+                    return;
                 }
 
 
@@ -313,8 +314,9 @@ namespace TORTENOR
                 Main.NavigationService.Navigate(gen);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString());
             }
             finally
             {
@@ -903,8 +905,13 @@ namespace TORTENOR
                     }
                     else
                     {
-                        // Any other failure is read as a JSON body with a "status" field. A status
-                        // of 400 wipes the local profile and forces a new login.
+                        // Any other failure is read as a JSON body with a "status" field, taken from
+                        // the server's error reply when the request itself failed. A status of 400
+                        // wipes the local profile and forces a new login.
+                        if (ex1 is WebException webex && webex.Response != null)
+                        {
+                            strReturn = new StreamReader(webex.Response.GetResponseStream()).ReadToEnd();
+                        }
                         JavaScriptSerializer js = new JavaScriptSerializer();
                         var obj = js.Deserialize<dynamic>(strReturn);
                         int data = 0;
@@ -992,6 +999,8 @@ namespace TORTENOR
                             MessageBox.Show("Please Connect to Wifi.");
                             return;
                         }
+                        MessageBox.Show("Network Issue");
+                        return;
                     }
 
                     JavaScriptSerializer js = new JavaScriptSerializer();
@@ -1049,11 +1058,16 @@ namespace TORTENOR
 
                 };
 
-                // The completed handler runs on the UI thread. A remaining profile row means the
-                // user is still valid, so a fresh Master is built to reload the data and menus.
-                // Otherwise the login window is shown.
+                // The completed handler runs on the UI thread. A failure in the worker is shown
+                // first. A remaining profile row means the user is still valid, so a fresh Master
+                // is built to reload the data and menus and this one is closed without ending the
+                // application. Otherwise the login window is shown.
                 worker.RunWorkerCompleted += delegate (object o, RunWorkerCompletedEventArgs ea) {
                     BusyBar.IsBusy = false;
+                    if (ea.Error != null)
+                    {
+                        MessageBox.Show(ea.Error.ToString());
+                    }
                     DataTable dt = _sql.Get_DataTable("Select user_id from Profile", "Profile");
                     if (dt.Rows.Count > 0)
                     {
@@ -1061,7 +1075,9 @@ namespace TORTENOR
                         Application.Current.MainWindow = mw;
                         mw.Show();
 
-                        this.Hide();
+                        dispatcherTimer_FooterMove.Stop();
+                        Closing -= Window_Closing;
+                        this.Close();
                     }
                     else
                     {

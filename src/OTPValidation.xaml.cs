@@ -144,6 +144,8 @@ namespace TORTENOR
                                 MessageBox.Show("Please Connect to Wifi.");
                                 return;
                             }
+                            MessageBox.Show("Invalid Connection");
+                            return;
                         }
                     }
                     var serializer = new JavaScriptSerializer();
@@ -219,9 +221,13 @@ namespace TORTENOR
                 worker.RunWorkerCompleted += (o, ea) =>
                 {
                     BusyBar.IsBusy = false;
+                    if (ea.Error != null)
+                    {
+                        MessageBox.Show("A handled exception just occurred: " + ea.Error.Message);
+                    }
                     if (user_id != 0 && user_authkey != null && user_authkey != "")
                     {
-                        this.NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + user_id + "&user_type=" + user_type + "&otp=" + user_otp + "&auth_key=" + user_authkey + "&user_name=" + user_name + "&user_jaldelix_no=" + user_jaldelix_no + "&user_add=" + user_add + "&user_city=" + user_city + "&user_pin=" + user_pin + "&user_state=" + user_state + "&user_country=" + user_country + "&user_email=" + user_email + "&user_mobile=" + user_mobile + "&user_sub=" + user_sub, UriKind.Relative));
+                        this.NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + user_id + "&user_type=" + user_type + "&otp=" + user_otp + "&auth_key=" + user_authkey + "&user_name=" + HttpUtility.UrlEncode(user_name) + "&user_jaldelix_no=" + HttpUtility.UrlEncode(user_jaldelix_no) + "&user_add=" + HttpUtility.UrlEncode(user_add) + "&user_city=" + HttpUtility.UrlEncode(user_city) + "&user_pin=" + HttpUtility.UrlEncode(user_pin) + "&user_state=" + HttpUtility.UrlEncode(user_state) + "&user_country=" + HttpUtility.UrlEncode(user_country) + "&user_email=" + HttpUtility.UrlEncode(user_email) + "&user_mobile=" + user_mobile + "&user_sub=" + HttpUtility.UrlEncode(user_sub), UriKind.Relative));
                         this.Visibility = Visibility.Hidden;
                     }
                 };

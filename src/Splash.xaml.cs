@@ -14,14 +14,13 @@ namespace TORTENOR
             try
             {
                 InitializeComponent();
-                GetVersn_Det();
 
                 dispatcherTimer.Interval = TimeSpan.FromSeconds(5);
                 dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
-                // Five seconds after construction the tick opens the main window. If the query
-                // above throws, the catch skips this, so the timer never starts and the splash
-                // stays up.
+                // Five seconds after construction the tick opens the main window. The timer starts
+                // before the version query, so a failing query cannot keep the splash up.
                 dispatcherTimer.Start();
+                GetVersn_Det();
             }
             catch (Exception ex)
             {

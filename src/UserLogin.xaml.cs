@@ -132,7 +132,7 @@ namespace TORTENOR {
 
         public bool validateMobile(String mob)
         {
-            Regex mobilepattern = new Regex(@"(0/91)?[7-9][0-9]{9}");
+            Regex mobilepattern = new Regex(@"^(0|91)?[7-9][0-9]{9}$");
             if (!mobilepattern.IsMatch(mob))
             {
                 return false;
@@ -193,6 +193,8 @@ namespace TORTENOR {
                                 System.Windows.MessageBox.Show("Please Connect to Wifi.");
                                 return;
                             }
+                            System.Windows.MessageBox.Show("Invalid Connection");
+                            return;
                         }
                     }
 
@@ -223,17 +225,21 @@ namespace TORTENOR {
                 {
 
                     BusyBar.IsBusy = false;
+                    if (ea.Error != null)
+                    {
+                        System.Windows.MessageBox.Show(ea.Error.Message);
+                    }
                     dt = checking_ExstUser(userid);
                     if (code == 200)
                     {
                         System.Windows.MessageBox.Show(resp.ToString());
                         if (dt.Rows.Count > 0)
                         {
-                            NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + userid + "&user_type=" + dt.Rows[0]["user_type"] + "&otp=" + dt.Rows[0]["user_otp"] + "&auth_key=" + dt.Rows[0]["user_authkey"] + "&user_name=" + dt.Rows[0]["user_name"] + "&user_jaldelix_no=" + dt.Rows[0]["user_jaldelix_no"] + "&user_add=" + dt.Rows[0]["user_add"] + "&user_city=" + dt.Rows[0]["user_city"] + "&user_pin=" + dt.Rows[0]["user_pin"] + "&user_state=" + dt.Rows[0]["user_state"] + "&user_country=" + dt.Rows[0]["user_country"] + "&user_email=" + dt.Rows[0]["user_email"] + "&user_mobile=" + dt.Rows[0]["user_mobile"] + "&user_sub=" + dt.Rows[0]["user_sub"], UriKind.Relative));
+                            NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + userid + "&user_type=" + dt.Rows[0]["user_type"] + "&otp=" + dt.Rows[0]["user_otp"] + "&auth_key=" + dt.Rows[0]["user_authkey"] + "&user_name=" + HttpUtility.UrlEncode(dt.Rows[0]["user_name"].ToString()) + "&user_jaldelix_no=" + HttpUtility.UrlEncode(dt.Rows[0]["user_jaldelix_no"].ToString()) + "&user_add=" + HttpUtility.UrlEncode(dt.Rows[0]["user_add"].ToString()) + "&user_city=" + HttpUtility.UrlEncode(dt.Rows[0]["user_city"].ToString()) + "&user_pin=" + HttpUtility.UrlEncode(dt.Rows[0]["user_pin"].ToString()) + "&user_state=" + HttpUtility.UrlEncode(dt.Rows[0]["user_state"].ToString()) + "&user_country=" + HttpUtility.UrlEncode(dt.Rows[0]["user_country"].ToString()) + "&user_email=" + HttpUtility.UrlEncode(dt.Rows[0]["user_email"].ToString()) + "&user_mobile=" + dt.Rows[0]["user_mobile"] + "&user_sub=" + HttpUtility.UrlEncode(dt.Rows[0]["user_sub"].ToString()), UriKind.Relative));
                         }
                         else
                         {
-                            NavigationService.Navigate(new Uri("/OTPValidation.xaml?userid=" + userid + "&app_type=" + app_type + "&txt_in=" + txt_email_mobile.Text.ToString() + "&auth_key=" + auth + "&OTP=" + otp, UriKind.Relative));
+                            NavigationService.Navigate(new Uri("/OTPValidation.xaml?userid=" + userid + "&app_type=" + app_type + "&txt_in=" + HttpUtility.UrlEncode(txt_email_mobile.Text.ToString()) + "&auth_key=" + auth + "&OTP=" + otp, UriKind.Relative));
                         }
 
                     }
@@ -244,10 +250,10 @@ namespace TORTENOR {
                         System.Windows.MessageBox.Show(resp.ToString());
                         if (dt.Rows.Count > 0)
                         {
-                            NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + userid + "&user_type=" + dt.Rows[0]["user_type"] + "&otp=" + dt.Rows[0]["user_otp"] + "&auth_key=" + dt.Rows[0]["user_authkey"] + "&user_name=" + dt.Rows[0]["user_name"] + "&user_jaldelix_no=" + dt.Rows[0]["user_jaldelix_no"] + "&user_add=" + dt.Rows[0]["user_add"] + "&user_city=" + dt.Rows[0]["user_city"] + "&user_pin=" + dt.Rows[0]["user_pin"] + "&user_state=" + dt.Rows[0]["user_state"] + "&user_country=" + dt.Rows[0]["user_country"] + "&user_email=" + dt.Rows[0]["user_email"] + "&user_mobile=" + dt.Rows[0]["user_mobile"] + "&user_sub=" + dt.Rows[0]["user_sub"], UriKind.Relative));
+                            NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + userid + "&user_type=" + dt.Rows[0]["user_type"] + "&otp=" + dt.Rows[0]["user_otp"] + "&auth_key=" + dt.Rows[0]["user_authkey"] + "&user_name=" + HttpUtility.UrlEncode(dt.Rows[0]["user_name"].ToString()) + "&user_jaldelix_no=" + HttpUtility.UrlEncode(dt.Rows[0]["user_jaldelix_no"].ToString()) + "&user_add=" + HttpUtility.UrlEncode(dt.Rows[0]["user_add"].ToString()) + "&user_city=" + HttpUtility.UrlEncode(dt.Rows[0]["user_city"].ToString()) + "&user_pin=" + HttpUtility.UrlEncode(dt.Rows[0]["user_pin"].ToString()) + "&user_state=" + HttpUtility.UrlEncode(dt.Rows[0]["user_state"].ToString()) + "&user_country=" + HttpUtility.UrlEncode(dt.Rows[0]["user_country"].ToString()) + "&user_email=" + HttpUtility.UrlEncode(dt.Rows[0]["user_email"].ToString()) + "&user_mobile=" + dt.Rows[0]["user_mobile"] + "&user_sub=" + HttpUtility.UrlEncode(dt.Rows[0]["user_sub"].ToString()), UriKind.Relative));
                             return;
                         }
-                        NavigationService.Navigate(new Uri("/OTPValidation.xaml?userid=" + userid + "&app_type=" + app_type + "&txt_in=" + txt_email_mobile.Text.ToString() + "&auth_key=" + auth + "&OTP=" + otp, UriKind.Relative));
+                        NavigationService.Navigate(new Uri("/OTPValidation.xaml?userid=" + userid + "&app_type=" + app_type + "&txt_in=" + HttpUtility.UrlEncode(txt_email_mobile.Text.ToString()) + "&auth_key=" + auth + "&OTP=" + otp, UriKind.Relative));
                         return;
 
                     }

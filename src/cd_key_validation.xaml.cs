@@ -121,8 +121,8 @@ namespace TORTENOR
                         }
                         catch (Exception ce)
                         {
-                            // Only this exact message text shows the prompt. Any other exception
-                            // is swallowed and res keeps its initial value.
+                            // This exact message text asks for Wi-Fi. Any other exception is
+                            // reported as a connection failure.
                             if (ce.Message == "The server committed a protocol violation. Section=ResponseStatusLine")
                             {
                                 MessageBox.Show("Please Connect to Wifi.");
@@ -130,6 +130,8 @@ namespace TORTENOR
                                 // code 0, so no branch there acts.
                                 return;
                             }
+                            MessageBox.Show("Invalid Connection");
+                            return;
                         }
                     }
 
@@ -166,6 +168,10 @@ namespace TORTENOR
                     // This runs on the thread that called RunWorkerAsync, the UI thread, so
                     // controls and NavigationService can be used directly.
                     BusyBar.IsBusy = false;
+                    if (ea.Error != null)
+                    {
+                        MessageBox.Show(ea.Error.Message);
+                    }
                     dt = checking_ExstUser(userid);
                     // 200 or 300 opens the stored profile, or the OTP step when none exists. 400
                     // reloads this page. 100 with no user id shows the invalid message. Any other
@@ -174,13 +180,12 @@ namespace TORTENOR
                     {
                         if (dt.Rows.Count > 0)
                         {
-                            // The profile columns are concatenated into the query string as they
-                            // are, without encoding.
-                            NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + userid + "&user_type=" + dt.Rows[0]["user_type"] + "&otp=" + dt.Rows[0]["user_otp"] + "&auth_key=" + dt.Rows[0]["user_authkey"] + "&user_name=" + dt.Rows[0]["user_name"] + "&user_jaldelix_no=" + dt.Rows[0]["user_jaldelix_no"] + "&user_add=" + dt.Rows[0]["user_add"] + "&user_city=" + dt.Rows[0]["user_city"] + "&user_pin=" + dt.Rows[0]["user_pin"] + "&user_state=" + dt.Rows[0]["user_state"] + "&user_country=" + dt.Rows[0]["user_country"] + "&user_email=" + dt.Rows[0]["user_email"] + "&user_mobile=" + dt.Rows[0]["user_mobile"] + "&user_sub=" + dt.Rows[0]["user_sub"], UriKind.Relative));
+                            // The profile's text columns are URL-encoded into the query string.
+                            NavigationService.Navigate(new Uri("/ImportinData.xaml?userid=" + userid + "&user_type=" + dt.Rows[0]["user_type"] + "&otp=" + dt.Rows[0]["user_otp"] + "&auth_key=" + dt.Rows[0]["user_authkey"] + "&user_name=" + HttpUtility.UrlEncode(dt.Rows[0]["user_name"].ToString()) + "&user_jaldelix_no=" + HttpUtility.UrlEncode(dt.Rows[0]["user_jaldelix_no"].ToString()) + "&user_add=" + HttpUtility.UrlEncode(dt.Rows[0]["user_add"].ToString()) + "&user_city=" + HttpUtility.UrlEncode(dt.Rows[0]["user_city"].ToString()) + "&user_pin=" + HttpUtility.UrlEncode(dt.Rows[0]["user_pin"].ToString()) + "&user_state=" + HttpUtility.UrlEncode(dt.Rows[0]["user_state"].ToString()) + "&user_country=" + HttpUtility.UrlEncode(dt.Rows[0]["user_country"].ToString()) + "&user_email=" + HttpUtility.UrlEncode(dt.Rows[0]["user_email"].ToString()) + "&user_mobile=" + dt.Rows[0]["user_mobile"] + "&user_sub=" + HttpUtility.UrlEncode(dt.Rows[0]["user_sub"].ToString()), UriKind.Relative));
                         }
                         else
                         {
-                            NavigationService.Navigate(new Uri("/OTPValidation.xaml?userid=" + userid + "&app_type=" + app_type + "&txt_in=" + txt_cd_key.Text.ToString() + "&auth_key=" + auth + "&OTP=" + otp, UriKind.Relative));
+                            NavigationService.Navigate(new Uri("/OTPValidation.xaml?userid=" + userid + "&app_type=" + app_type + "&txt_in=" + HttpUtility.UrlEncode(txt_cd_key.Text.ToString()) + "&auth_key=" + auth + "&OTP=" + otp, UriKind.Relative));
                         }
                     }
                     else if (code == 400)

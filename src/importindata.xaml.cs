@@ -187,10 +187,15 @@ namespace TORTENOR
 
                 };
                 // RunWorkerCompleted is raised on the thread that called RunWorkerAsync, here the
-                // UI thread, so BusyBar and the hosting Window can be used directly. The splash
-                // screen opens whether the import succeeded, stopped early or was skipped.
+                // UI thread, so BusyBar and the hosting Window can be used directly. A failure in
+                // the worker is shown first. The splash screen opens whether the import succeeded,
+                // stopped early or was skipped.
                 _worker.RunWorkerCompleted += (o, ea) =>
                 {
+                    if (ea.Error != null)
+                    {
+                        MessageBox.Show(ea.Error.ToString());
+                    }
                     Splash spl = new Splash();
                     BusyBar.IsBusy = false;
                     spl.Show();
