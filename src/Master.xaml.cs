@@ -910,7 +910,10 @@ namespace TORTENOR
                         // wipes the local profile and forces a new login.
                         if (ex1 is WebException webex && webex.Response != null)
                         {
-                            strReturn = new StreamReader(webex.Response.GetResponseStream()).ReadToEnd();
+                            using (var reader = new StreamReader(webex.Response.GetResponseStream()))
+                            {
+                                strReturn = reader.ReadToEnd();
+                            }
                         }
                         JavaScriptSerializer js = new JavaScriptSerializer();
                         var obj = js.Deserialize<dynamic>(strReturn);
