@@ -158,7 +158,7 @@ namespace TORTENOR
 
 				// Writes a DWORD of 0 under HKCU, with the file name as the value name, in that
 				// feature key. It runs after navigation has already begun.
-				SetBrowserFeatureControlKey("FEATURE_WARN_ON_SEC_CERT_REV_FAILED", (html1), (uint)0);
+				SetBrowserFeatureControlKey("FEATURE_WARN_ON_SEC_CERT_REV_FAILED", (html1), 0);
 				btn_print.Visibility = Visibility.Visible;
 			}
 			catch (Exception ex)
@@ -196,7 +196,7 @@ namespace TORTENOR
 				String.Concat(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\", feature),
 				RegistryKeyPermissionCheck.ReadWriteSubTree))
 			{
-				key.SetValue(appName, (object)value, RegistryValueKind.DWord);
+				key.SetValue(appName, value, RegistryValueKind.DWord);
 			}
 		}
 

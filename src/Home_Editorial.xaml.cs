@@ -50,7 +50,7 @@ namespace TORTENOR
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
             // A new page is created and navigated to on each click, so the Frame's back history
             // grows with every topic opened.
-            General_Info GI_Page = new General_Info(Convert.ToInt32(type));
+            General_Info GI_Page = new General_Info(type);
             Main.NavigationService.Navigate(GI_Page);
         }
 
@@ -61,7 +61,7 @@ namespace TORTENOR
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(Convert.ToInt32(type));
+            General_Info GI_Page = new General_Info(type);
             Main.NavigationService.Navigate(GI_Page);
         }
 
@@ -73,7 +73,7 @@ namespace TORTENOR
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(Convert.ToInt32(type));
+            General_Info GI_Page = new General_Info(type);
             Main.NavigationService.Navigate(GI_Page);
         }
 
@@ -84,7 +84,7 @@ namespace TORTENOR
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(Convert.ToInt32(type));
+            General_Info GI_Page = new General_Info(type);
             Main.NavigationService.Navigate(GI_Page);
         }
 
@@ -95,7 +95,7 @@ namespace TORTENOR
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(Convert.ToInt32(type));
+            General_Info GI_Page = new General_Info(type);
             Main.NavigationService.Navigate(GI_Page);
         }
 
@@ -107,7 +107,7 @@ namespace TORTENOR
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(Convert.ToInt32(type));
+            General_Info GI_Page = new General_Info(type);
             Main.NavigationService.Navigate(GI_Page);
         }
 
@@ -118,7 +118,7 @@ namespace TORTENOR
         {
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(0, 0, 0, 0);
-            General_Info GI_Page = new General_Info(Convert.ToInt32(id));
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 

@@ -151,7 +151,7 @@ namespace TORTENOR
                 // This reads the first profile row directly, so a profile row for the user must
                 // exist at this point.
                 string name = dtsndr_profile.Rows[0]["user_name"].ToString();
-                lblUser.Content = name.ToString().Trim(); 
+                lblUser.Content = name.Trim(); 
                 // A 0.5 ms interval just makes the timer tick as fast as the dispatcher allows.
                 // The real speed is one pixel per tick.
                 dispatcherTimer_FooterMove.Interval = TimeSpan.FromMilliseconds(0.5);
@@ -1133,7 +1133,7 @@ namespace TORTENOR
                     // array.
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
                     {
-                        BusyBar.BusyContent = String.Format(" Updating  " + tblname[i].ToString());
+                        BusyBar.BusyContent = " Updating  " + tblname[i];
                     }));
 
                     // Each branch ends in break or continue, so exactly one helper runs per pass.
@@ -1314,7 +1314,7 @@ namespace TORTENOR
 
         private void richtxt_generic_disease_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            richtxt_generic_disease.BorderBrush = (Brush)Brushes.Black;
+            richtxt_generic_disease.BorderBrush = Brushes.Black;
         }
 
         /// <summary>
@@ -2134,7 +2134,7 @@ namespace TORTENOR
                     textblockname.Text = p.Value;
                     // Add throws if the source has a repeated id. Because listing() has no try
                     // block, that exception reaches the toggle handler's catch.
-                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToString().ToUpper().Trim());
+                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToUpper().Trim());
                     lst_autocomplete.Visibility = Visibility.Hidden;
                 }
                 brand_browser.Visibility = Visibility.Hidden;
@@ -2159,7 +2159,7 @@ namespace TORTENOR
                     TextBlock textblockname = new TextBlock();
                     textblockname.Text = p.Value;
                     textblockname.Tag = p.Key;
-                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToString().ToUpper().Trim());
+                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToUpper().Trim());
                     lst_autocomplete.Visibility = Visibility.Hidden;
                 }
                 lstcombobox.Visibility = Visibility.Visible;
@@ -2187,7 +2187,7 @@ namespace TORTENOR
                     textblockname.Text = p.Value;
                     textblockname.Tag = p.Key;
                     lst_autocomplete.Visibility = Visibility.Hidden;
-                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToString().ToUpper().Trim());
+                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToUpper().Trim());
                 }
                 brand_browser.Visibility = Visibility.Hidden;
                 border_browser.Visibility = Visibility.Hidden;
@@ -2211,7 +2211,7 @@ namespace TORTENOR
                     TextBlock textblockname = new TextBlock();
                     textblockname.Tag = p.Key;
                     textblockname.Text = p.Value;
-                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToString().ToUpper().Trim());
+                    dicbind.Add(Convert.ToInt32(textblockname.Tag), textblockname.Text.ToUpper().Trim());
                     lst_autocomplete.Visibility = Visibility.Hidden;
                 }
                 brand_browser.Visibility = Visibility.Hidden;

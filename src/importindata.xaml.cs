@@ -31,7 +31,7 @@ namespace TORTENOR
             String query = NavigationService.CurrentSource.ToString();
             // Everything after the first '?' in the page URI is parsed as the query string. If the
             // URI has no '?', IndexOf returns -1 and Substring throws before any value is stored.
-            NameValueCollection qscoll = System.Web.HttpUtility.ParseQueryString(query.ToString().Substring(query.IndexOf('?')));
+            NameValueCollection qscoll = System.Web.HttpUtility.ParseQueryString(query.Substring(query.IndexOf('?')));
 
             // Each value is stored in Application.Current.Properties before ImportData runs,
             // because ImportData reads them back from there rather than from its parameters. A key
@@ -128,7 +128,7 @@ namespace TORTENOR
                 {
                     // DoWork runs on a pool thread, so every change to BusyBar has to be
                     // marshalled through the Dispatcher.
-                    Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => BusyBar.BusyContent = string.Format("Importing Data...")));
+                    Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => BusyBar.BusyContent = "Importing Data..."));
                     if (!System.IO.File.Exists("./Formulary.dll"))
                     {
                         System.Data.SQLite.SQLiteConnection.CreateFile("Formulary.dll");
@@ -254,7 +254,7 @@ namespace TORTENOR
                 delegate ()
                 {
                     // code to update the UI
-                    BusyBar.BusyContent = string.Format("Importing " + dt[i]);
+                    BusyBar.BusyContent = "Importing " + dt[i];
                 }
             ));
 

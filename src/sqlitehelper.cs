@@ -168,8 +168,7 @@ namespace TORTENOR
             WebClient _webclient = new WebClient();
             try
             {
-                // Convert.ToInt32 on an int leaves the value unchanged.
-                var postData = JsonConvert.SerializeObject(new user_det_apidata { type = user_type, auth_key = auth_key, userid = Convert.ToInt32(userid) });
+                var postData = JsonConvert.SerializeObject(new user_det_apidata { type = user_type, auth_key = auth_key, userid = userid });
                 string url = websiteurl + "api/getDiseasemas/";
                 // UploadString sends postData as the body of a POST and returns the response body
                 // as a string.
@@ -276,7 +275,7 @@ namespace TORTENOR
             WebClient _webclient = new WebClient();
             try
             {
-                var postData = JsonConvert.SerializeObject(new user_det_apidata { type = user_type, auth_key = auth_key, userid = Convert.ToInt32(userid) });
+                var postData = JsonConvert.SerializeObject(new user_det_apidata { type = user_type, auth_key = auth_key, userid = userid });
                 string url = websiteurl + "api/getGeneric/";
                 result = _webclient.UploadString(url, postData);
                 DataTable ans = new DataTable();
@@ -388,7 +387,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getBrand/";
                 var postData = JsonConvert.SerializeObject(userdet);
@@ -482,7 +481,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getBrandsPresentation/";
                 var postData = JsonConvert.SerializeObject(userdet);
@@ -572,7 +571,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getDrugClass/";
                 var postData = JsonConvert.SerializeObject(userdet);
@@ -657,7 +656,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getVersionCtrl/";
                 var postData = JsonConvert.SerializeObject(userdet);
@@ -750,7 +749,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getmanufacturer/";
                 var postData = JsonConvert.SerializeObject(userdet);
@@ -834,7 +833,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getGenericDrugClass/";
                 var postData = JsonConvert.SerializeObject(userdet);
@@ -919,7 +918,7 @@ namespace TORTENOR
                 user_det_apidata userdet = new user_det_apidata();
                 userdet.type = user_type;
                 userdet.auth_key = auth_key;
-                userdet.userid = Convert.ToInt32(userid);
+                userdet.userid = userid;
 
                 string url = websiteurl + "api/getTopicMas/";
                 var postData = JsonConvert.SerializeObject(userdet);
