@@ -371,14 +371,14 @@ namespace TORTENOR
             {
                 border_displaytext.Visibility = Visibility.Hidden;
                 stack_displaytext.Visibility = Visibility.Hidden;
-                General_Info gene_disease = new General_Info(1);
+                General_Info editorial = new General_Info(1);
                 Main.Visibility = Visibility.Visible;
 
                 txtblock_brandhead.Visibility = Visibility.Hidden;
                 stack_brandlink.Visibility = Visibility.Hidden;
                 brand_browser.Visibility = Visibility.Hidden;
                 border_browser.Visibility = Visibility.Hidden;
-                Main.NavigationService.Navigate(gene_disease);
+                Main.NavigationService.Navigate(editorial);
             }
             catch (Exception ex)
             {
@@ -392,14 +392,14 @@ namespace TORTENOR
             {
                 border_displaytext.Visibility = Visibility.Hidden;
                 stack_displaytext.Visibility = Visibility.Hidden;
-                General_Info contributors = new General_Info(3);
+                General_Info generalInfo = new General_Info(3);
                 Main.Visibility = Visibility.Visible;
 
                 txtblock_brandhead.Visibility = Visibility.Hidden;
                 stack_brandlink.Visibility = Visibility.Hidden;
                 brand_browser.Visibility = Visibility.Hidden;
                 border_browser.Visibility = Visibility.Hidden;
-                Main.NavigationService.Navigate(contributors);
+                Main.NavigationService.Navigate(generalInfo);
             }
             catch (Exception ex)
             {
@@ -1195,13 +1195,13 @@ namespace TORTENOR
                     }
                     else if (tblname[i] == (tblname[4]))
                     {
-                        int diseaseclassCnt = _sql.GetDrugClass_api(senderid, sendertype, senderauthkey, websiteurl);
-                        if (diseaseclassCnt == 0)
+                        int drugclassCnt = _sql.GetDrugClass_api(senderid, sendertype, senderauthkey, websiteurl);
+                        if (drugclassCnt == 0)
                         {
                             MessageBox.Show("Invalid Connection");
                             break;
                         }
-                        else if (diseaseclassCnt == 2)
+                        else if (drugclassCnt == 2)
                         {
                             break;
                         }

@@ -133,18 +133,18 @@ namespace TORTENOR
                     {
                         System.Data.SQLite.SQLiteConnection.CreateFile("Formulary.dll");
                     }
-                    String TableQueryv = "";
+                    String TableQuery = "";
 
                     // TableExists returns true when the table is absent. The create statement is
-                    // therefore built only when Profile does not exist yet. Otherwise TableQueryv
+                    // therefore built only when Profile does not exist yet. Otherwise TableQuery
                     // stays empty.
                     Boolean myTablebool = TableExists("Profile", constring);
                     if (myTablebool)
                     {
-                        TableQueryv = "create table Profile (user_id INTEGER NOT NULL PRIMARY KEY  UNIQUE, user_type INTEGER NOT NULL DEFAULT 0, user_authkey  TEXT NOT NULL DEFAULT 0 , user_otp NUMERIC NOT NULL, user_name TEXT NOT NULL , user_jaldelix_no TEXT NOT NULL , user_add TEXT NOT NULL , user_city TEXT NOT NULL, user_pin TEXT NOT NULL , user_state TEXT NOT NULL, user_country  TEXT NOT NULL, user_image  TEXT NOT NULL, user_email  TEXT NOT NULL , user_mobile NUMERIC NOT NULL , user_sub TEXT NOT NULL )";
+                        TableQuery = "create table Profile (user_id INTEGER NOT NULL PRIMARY KEY  UNIQUE, user_type INTEGER NOT NULL DEFAULT 0, user_authkey  TEXT NOT NULL DEFAULT 0 , user_otp NUMERIC NOT NULL, user_name TEXT NOT NULL , user_jaldelix_no TEXT NOT NULL , user_add TEXT NOT NULL , user_city TEXT NOT NULL, user_pin TEXT NOT NULL , user_state TEXT NOT NULL, user_country  TEXT NOT NULL, user_image  TEXT NOT NULL, user_email  TEXT NOT NULL , user_mobile NUMERIC NOT NULL , user_sub TEXT NOT NULL )";
                     }
 
-                    SQLiteCommand cmd = new SQLiteCommand(TableQueryv, constring);
+                    SQLiteCommand cmd = new SQLiteCommand(TableQuery, constring);
 
                     if (constring.State == System.Data.ConnectionState.Closed)
                         constring.Open();
@@ -155,11 +155,11 @@ namespace TORTENOR
 
                     // COUNT(*) here can only be 0 or 1, because table names in sqlite_master are
                     // unique.
-                    long chk1 = Convert.ToInt32(cmd.ExecuteScalar());
+                    int count = Convert.ToInt32(cmd.ExecuteScalar());
                     int save = 0;
 
 
-                    if (chk1 > 0)
+                    if (count > 0)
                     {
 
                         // Deleting first keeps at most one profile row, so a sign-in by a
@@ -235,17 +235,17 @@ namespace TORTENOR
                     auth_key_sessn = prof1.Rows[0]["user_authkey"].ToString();
                 }
 
-                // dt holds the progress labels and dt1 the table names. The two arrays are matched
-                // by position, so both must keep the same length and order, and that order must
-                // also match the i branches below.
-                String[] dt = { "Brand", "Brand Presentation", "Disease", "DrugClass", "Generic DrugClass", "Generic", "Manufacturer", "Topic", "versionctrl" };
-                String[] dt1 = { "brand_mas", "brands_presentation", "disease_mas", "drugclass", "generic_drugclass", "genericmas", "manufacturer", "topic_mas", "versionctrl" };
+                // tbllabel holds the progress labels and tblname the table names. The two arrays
+                // are matched by position, so both must keep the same length and order, and that
+                // order must also match the i branches below.
+                String[] tbllabel = { "Brand", "Brand Presentation", "Disease", "DrugClass", "Generic DrugClass", "Generic", "Manufacturer", "Topic", "versionctrl" };
+                String[] tblname = { "brand_mas", "brands_presentation", "disease_mas", "drugclass", "generic_drugclass", "genericmas", "manufacturer", "topic_mas", "versionctrl" };
 
                 // i and j always advance together: j in the loop header, i at the bottom of the
                 // body. For example, on the third pass i = j = 2, which gives "Disease",
                 // disease_mas and Gettingdisease_api. Any break ends the whole import, so the
                 // tables after a failed download are not created in this run.
-                for (int i = 0, j = 0; i < dt.Length && j < dt1.Length; j++)
+                for (int i = 0, j = 0; i < tbllabel.Length && j < tblname.Length; j++)
                 {
 
                     // Invoke is synchronous, so the lambda reads i before the increment at the end
@@ -254,7 +254,7 @@ namespace TORTENOR
                 delegate ()
                 {
                     // code to update the UI
-                    BusyBar.BusyContent = "Importing " + dt[i];
+                    BusyBar.BusyContent = "Importing " + tbllabel[i];
                 }
             ));
 
@@ -262,7 +262,7 @@ namespace TORTENOR
                     String TableQuery = "";
                     // A table that already exists is skipped completely: it is neither recreated
                     // nor re-downloaded. Only tables missing from the file get data here.
-                    if (TableExists(dt1[j], constring))
+                    if (TableExists(tblname[j], constring))
                     {
                         if (i == 0)
                         {
@@ -308,7 +308,7 @@ namespace TORTENOR
 
                         // The table is downloaded only if sqlite_master confirms that the create
                         // statement produced it.
-                        cmd.CommandText = "SELECT COUNT(*) AS QtRecords FROM sqlite_master WHERE type = 'table' AND name = '" + dt1[j] + "'";
+                        cmd.CommandText = "SELECT COUNT(*) AS QtRecords FROM sqlite_master WHERE type = 'table' AND name = '" + tblname[j] + "'";
 
                         if (Convert.ToInt32(cmd.ExecuteScalar()) > 0)
                         {
@@ -453,12 +453,12 @@ namespace TORTENOR
         {
             try
             {
-                String[] dt = { "Disease", "Generic", "Brand", "Brand Presentation", "DrugClass", "versionctrl", "Generic DrugClass", "Manufacturer", "Topic" };
+                String[] tbllabel = { "Disease", "Generic", "Brand", "Brand Presentation", "DrugClass", "versionctrl", "Generic DrugClass", "Manufacturer", "Topic" };
 
 
-                // The dt labels are only used for the loop count here. The order comes from the i
+                // The labels are only used for the loop count here. The order comes from the i
                 // branches.
-                for (int i = 0; i < dt.Length; i++)
+                for (int i = 0; i < tbllabel.Length; i++)
                 {
 
 
