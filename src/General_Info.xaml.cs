@@ -57,8 +57,7 @@ namespace TORTENOR
 				string strSQL = "Select Topic_htm  from topic_mas where Id= " + type + " ";
 				string tableName = "topic_mas";
 
-				DataTable oTbl = new DataTable();
-				oTbl = _sql.Get_DataTable(strSQL, tableName);
+				DataTable oTbl = _sql.Get_DataTable(strSQL, tableName);
 
 				if (oTbl.Rows.Count > 0)
 				{
@@ -135,8 +134,7 @@ namespace TORTENOR
 				string strSQL = "Select Topic_htm  from topic_mas where Id= " + bid + " ";
 				string tableName = "topic_mas";
 
-				System.Data.DataTable oTbl = new System.Data.DataTable();
-				oTbl = _sql.Get_DataTable(strSQL, tableName);
+				System.Data.DataTable oTbl = _sql.Get_DataTable(strSQL, tableName);
 
 				if (oTbl.Rows.Count > 0)
 				{
@@ -151,14 +149,13 @@ namespace TORTENOR
 				// written file.
 				System.IO.StreamWriter file = new System.IO.StreamWriter(Path.Combine(systemDocuments, "JALDELIX_html.html"));
 				file.Write(rtfText);
-				String html1 = "JALDELIX_html.html";
 
 				file.Close();
 				Geninfo_browser.Source = new Uri(getFolderPath + "/JALDELIX_html.html");
 
 				// Writes a DWORD of 0 under HKCU, with the file name as the value name, in that
 				// feature key. It runs after navigation has already begun.
-				SetBrowserFeatureControlKey("FEATURE_WARN_ON_SEC_CERT_REV_FAILED", (html1), 0);
+				SetBrowserFeatureControlKey("FEATURE_WARN_ON_SEC_CERT_REV_FAILED", "JALDELIX_html.html", 0);
 				btn_print.Visibility = Visibility.Visible;
 			}
 			catch (Exception ex)

@@ -38,12 +38,10 @@ namespace TORTENOR
 
         /// <summary>
         /// Each of these buttons opens General_Info for a fixed topic_mas Id. For example, this one
-        /// opens Id 2, and the others open 3, 4, 5, 8 and 9. The BrushConverter created in each is
-        /// never used.
+        /// opens Id 2, and the others open 3, 4, 5, 8 and 9.
         /// </summary>
         private void btn_edtmsg_Click(object sender, RoutedEventArgs e)
         {
-            var bc = new BrushConverter();
             int type = 2;
 
             Main.Visibility = Visibility.Visible;
@@ -56,7 +54,6 @@ namespace TORTENOR
 
         private void btn_isp_persd_Click(object sender, RoutedEventArgs e)
         {
-            var bc = new BrushConverter();
             int type = 3;
 
             Main.Visibility = Visibility.Visible;
@@ -68,7 +65,6 @@ namespace TORTENOR
 
         private void btn_gensec_Click(object sender, RoutedEventArgs e)
         {
-            var bc = new BrushConverter();
             int type = 4;
 
             Main.Visibility = Visibility.Visible;
@@ -79,7 +75,6 @@ namespace TORTENOR
 
         private void btn_jaldelix_chrpersn_Click(object sender, RoutedEventArgs e)
         {
-            var bc = new BrushConverter();
             int type = 5;
 
             Main.Visibility = Visibility.Visible;
@@ -90,7 +85,6 @@ namespace TORTENOR
 
         private void btn_jaldelix_sec_Click(object sender, RoutedEventArgs e)
         {
-            var bc = new BrushConverter();
             int type = 8;
 
             Main.Visibility = Visibility.Visible;
@@ -102,7 +96,6 @@ namespace TORTENOR
 
         private void btn_contributor_Click(object sender, RoutedEventArgs e)
         {
-            var bc = new BrushConverter();
             int type = 9;
 
             Main.Visibility = Visibility.Visible;

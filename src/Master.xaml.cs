@@ -98,7 +98,6 @@ namespace TORTENOR
                 // There is one top-level menu per distinct topic type. Each row pairs the type
                 // code with its caption.
                 DataTable dtMenu = _sql.Get_DataTable("Select distinct Type, Type_des from topic_mas", "topic_mas");
-                int menucount = dtMenu.Rows.Count;
                 int i = 0;
                 for (i = 0; i < dtMenu.Rows.Count; i++)
                 {
@@ -114,7 +113,7 @@ namespace TORTENOR
                         image.Source = new BitmapImage(new Uri(Uri, UriKind.RelativeOrAbsolute));
                         image.Width = 30;
                         menuitem.Icon = image;
-                        menuitem.Header = dtMenu.Rows[i]["Type_des"]; ;
+                        menuitem.Header = dtMenu.Rows[i]["Type_des"];
 
                         // The Tag keeps the topic type, which menuitem_Click reads back to load
                         // that type's topics.
@@ -133,7 +132,6 @@ namespace TORTENOR
                     }
                 }
                 MenuItem reviewitem = new MenuItem();
-                Hyperlink hp_Review_update = new Hyperlink();
                 reviewitem.Header = "WEB LOGIN";
                 reviewitem.Foreground = Brushes.White;
                 
@@ -258,7 +256,6 @@ namespace TORTENOR
                         MenuItem item = new MenuItem();
                         item.Height = 50;
                         item.Foreground = Brushes.White;
-                        item.Background = Brushes.Blue;
                         item.Background = (Brush)bc.ConvertFrom("#3e4175");
                         item.Header = r["Topic_name"].ToString();
                         item.FontSize = 12;
@@ -1326,17 +1323,7 @@ namespace TORTENOR
             try
             {
                 lst_autocomplete.Visibility = Visibility.Hidden;
-                if (lst_autocomplete.SelectedItem != null)
-                {
-                    string strselecttextblock = lst_autocomplete.SelectedItem.ToString().Split(',')[1].Replace("]", "");
-                }
-                ScrollViewer scrollViewer1 = new ScrollViewer();
                 string filename = "";
-                TextBlock textBlock1 = new System.Windows.Controls.TextBlock();
-                scrollViewer1.Content = textBlock1;
-                scrollViewer1.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
-                scrollViewer1.HorizontalScrollBarVisibility = ScrollBarVisibility.Visible;
-                textBlock1.Cursor = Cursors.Hand;
                 // With no selection, SelectedValue is null and Convert.ToInt32 gives 0, which
                 // matches no row.
                 int selectedval = Convert.ToInt32(lst_autocomplete.SelectedValue);
@@ -1350,7 +1337,6 @@ namespace TORTENOR
                     DataTable dtupdate = _sql.Get_DataTable(strbuilder, Tablename);
                     if (dtupdate.Rows.Count > 0)
                     {
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Hidden;
@@ -1415,7 +1401,6 @@ namespace TORTENOR
                     if (dtupdate.Rows.Count > 0)
                     {
                         txtblock_brandhead.Visibility = Visibility.Hidden;
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Visible;
                         stack_generic_link.Visibility = Visibility.Visible;
@@ -1467,24 +1452,13 @@ namespace TORTENOR
                     strbuilder = "Select Generic_id,html_doc from genericmas where Generic_id=" + selectedval + "";
                     string Tablename = "genericmas";
                     stack_brandlink.Children.Clear();
-                    int a = 0;
-                    int b = 1;
                     DataTable dtgenname = _sql.Get_DataTable(strbuilder, Tablename);
                     DataTable dtbrd = new DataTable();
                     if (dtgenname.Rows.Count > 0)
                     {
                         // Brands are fetched only when the generic exists. Otherwise dtbrd stays
-                        // an empty table, so the arrays below have length 0.
+                        // an empty table, so no brand links are added.
                         dtbrd = _sql.Get_DataTable("select brand_id,brand_name from brand_mas where generic_id=" + dtgenname.Rows[0]["Generic_id"] + "", "brand_mas");
-                    }
-                    string[] brand_id = new string[dtbrd.Rows.Count];
-                    string[] brd_name = new string[dtbrd.Rows.Count];
-                    DataTable dt_brd = new DataTable();
-                    for (int i = 0; i < dtbrd.Rows.Count; i++)
-                    {
-
-                        brand_id[i] = dtbrd.Rows[i][a].ToString();
-                        brd_name[i] = dtbrd.Rows[i][b].ToString();
                     }
                     if (dtgenname.Rows.Count > 0)
                     {
@@ -1578,19 +1552,13 @@ namespace TORTENOR
             {
                 Hyperlink hy = sender as Hyperlink;
                 string filename = "";
-                int selectedval = Convert.ToInt32(lst_autocomplete.SelectedValue);
                 lst_autocomplete.Visibility = Visibility.Hidden;
-                if (lst_autocomplete.SelectedItem != null)
-                {
-                    string strselecttextblock = lst_autocomplete.SelectedItem.ToString().Split(',')[1].Replace("]", "");
-                }
                 string query = "";
                 query = "Select html_doc from brand_mas where brand_id=" + Convert.ToInt32(hy.Tag) + "";
                 string Tablename = "brand_mas";
                 DataTable dtquery = _sql.Get_DataTable(query, Tablename);
                 if (dtquery.Rows.Count > 0)
                 {
-                    txtblock_brandhead.Visibility = Visibility.Hidden;
                     txtblock_brandhead.Visibility = Visibility.Hidden;
                     stack_brandlink.Visibility = Visibility.Hidden;
                     string fileloc = "";
@@ -1629,21 +1597,11 @@ namespace TORTENOR
                 string filename = "";
                 string strbuilder = "Select Generic_id,generic_name,html_doc from genericmas where Generic_id=" + genericid + "";
                 string tablename = "genericmas";
-                int a = 0;
-                int b = 1;
                 DataTable dtgenname = _sql.Get_DataTable(strbuilder, tablename);
                 DataTable dtbrd = new DataTable();
                 if (dtgenname.Rows.Count > 0)
                 {
                     dtbrd = _sql.Get_DataTable("select brand_id,brand_name from brand_mas where generic_id=" + dtgenname.Rows[0]["Generic_id"] + "", "brand_mas");
-                }
-                string[] brand_id = new string[dtbrd.Rows.Count];
-                string[] brd_name = new string[dtbrd.Rows.Count];
-                for (int i = 0; i < dtbrd.Rows.Count; i++)
-                {
-
-                    brand_id[i] = dtbrd.Rows[i][a].ToString();
-                    brd_name[i] = dtbrd.Rows[i][b].ToString();
                 }
 
                 TextBlock tgenname = new TextBlock();
@@ -2020,7 +1978,6 @@ namespace TORTENOR
                     textblockname.Tag = p.Key;
                     textblockname.Text = p.Value;
                     lst_autocomplete.Items.Add(new KeyValuePair<int, string>(Convert.ToInt32(textblockname.Tag), textblockname.Text.Trim()));
-                    Dictionary<int, string> dicdisease_new = new Dictionary<int, string>();
 
                     lst_autocomplete.Visibility = Visibility.Hidden;
                 }
@@ -2302,8 +2259,6 @@ namespace TORTENOR
         private void lst_autocomplete_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             var list = sender as ListBox;
-            var i = list.TabIndex;
-            var k = list.PersistId;
             var item = list.InputHitTest(Mouse.GetPosition(list));
             if (item == null)
             {
@@ -2434,17 +2389,7 @@ namespace TORTENOR
             {
                 lst_autocomplete.Visibility = Visibility.Hidden;
                 listingdisplay_popup.IsOpen = false;
-                if (lst_displaylisting.SelectedItem != null)
-                {
-                    string strselecttextblock = lst_displaylisting.SelectedItem.ToString().Split(',')[1].Replace("]", "");
-                }
-                ScrollViewer scrollViewer1 = new ScrollViewer();
                 string filename = "";
-                TextBlock textBlock1 = new System.Windows.Controls.TextBlock();
-                scrollViewer1.Content = textBlock1;
-                scrollViewer1.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
-                scrollViewer1.HorizontalScrollBarVisibility = ScrollBarVisibility.Visible;
-                textBlock1.Cursor = Cursors.Hand;
                 int selectedval = Convert.ToInt32(lst_displaylisting.SelectedValue);
 
                 string strbuilder = "";
@@ -2456,7 +2401,6 @@ namespace TORTENOR
                     DataTable dtupdate = _sql.Get_DataTable(strbuilder, Tablename);
                     if (dtupdate.Rows.Count > 0)
                     {
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Hidden;
@@ -2485,7 +2429,6 @@ namespace TORTENOR
                     {
                         string fileloc = "";
                         txtblock_brandhead.Visibility = Visibility.Hidden;
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Hidden;
                         stack_generic_link.Visibility = Visibility.Hidden;
@@ -2512,7 +2455,6 @@ namespace TORTENOR
                     if (dtupdate.Rows.Count > 0)
                     {
                         txtblock_brandhead.Visibility = Visibility.Hidden;
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Visible;
                         stack_generic_link.Visibility = Visibility.Visible;
@@ -2538,22 +2480,11 @@ namespace TORTENOR
                     strbuilder = "Select Generic_id,html_doc from genericmas where Generic_id=" + selectedval + "";
                     string Tablename = "genericmas";
                     stack_brandlink.Children.Clear();
-                    int a = 0;
-                    int b = 1;
                     DataTable dtgenname = _sql.Get_DataTable(strbuilder, Tablename);
                     DataTable dtbrd = new DataTable();
                     if (dtgenname.Rows.Count > 0)
                     {
                         dtbrd = _sql.Get_DataTable("select brand_id,brand_name from brand_mas where generic_id=" + dtgenname.Rows[0]["Generic_id"] + "", "brand_mas");
-                    }
-                    string[] brand_id = new string[dtbrd.Rows.Count];
-                    string[] brd_name = new string[dtbrd.Rows.Count];
-                    DataTable dt_brd = new DataTable();
-                    for (int i = 0; i < dtbrd.Rows.Count; i++)
-                    {
-
-                        brand_id[i] = dtbrd.Rows[i][a].ToString();
-                        brd_name[i] = dtbrd.Rows[i][b].ToString();
                     }
                     if (dtgenname.Rows.Count > 0)
                     {
@@ -2639,18 +2570,8 @@ namespace TORTENOR
                 stack_page.Background = (Brush)bc.ConvertFrom("#f2f2f2");
                 lstcombobox.Visibility = Visibility.Visible;
                 Main.Visibility = Visibility.Hidden;
-                if (lstcombobox.SelectedItem != null)
-                {
-                    string strselecttextblock = lstcombobox.SelectedItem.ToString().Split(',')[1].Replace("]", "");
-                }
                 
-                ScrollViewer scrollViewer1 = new ScrollViewer();
                 string filename = "";
-                TextBlock textBlock1 = new System.Windows.Controls.TextBlock();
-                scrollViewer1.Content = textBlock1;
-                scrollViewer1.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
-                scrollViewer1.HorizontalScrollBarVisibility = ScrollBarVisibility.Visible;
-                textBlock1.Cursor = Cursors.Hand;
                 string strbuilder = "";
                 
                 // Reassigning ItemsSource raises SelectionChanged with index -1. For brands this
@@ -2662,7 +2583,6 @@ namespace TORTENOR
                     DataTable dtupdate = _sql.Get_DataTable(strbuilder, Tablename);
                     if (dtupdate.Rows.Count > 0)
                     {
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Hidden;
@@ -2719,7 +2639,6 @@ namespace TORTENOR
                     if (dtupdate.Rows.Count > 0)
                     {
                         txtblock_brandhead.Visibility = Visibility.Hidden;
-                        txtblock_brandhead.Visibility = Visibility.Hidden;
                         stack_brandlink.Visibility = Visibility.Hidden;
                         scroll_genericlink.Visibility = Visibility.Visible;
                         stack_generic_link.Visibility = Visibility.Visible;
@@ -2771,22 +2690,11 @@ namespace TORTENOR
                     strbuilder = "Select Generic_id,html_doc from genericmas where Generic_id=" + selectedval + "";
                     string Tablename = "genericmas";
                     stack_brandlink.Children.Clear();
-                    int a = 0;
-                    int b = 1;
                     DataTable dtgenname = _sql.Get_DataTable(strbuilder, Tablename);
                     DataTable dtbrd = new DataTable();
                     if (dtgenname.Rows.Count > 0)
                     {
                         dtbrd = _sql.Get_DataTable("select brand_id,brand_name from brand_mas where generic_id=" + dtgenname.Rows[0]["Generic_id"] + "", "brand_mas");
-                    }
-                    string[] brand_id = new string[dtbrd.Rows.Count];
-                    string[] brd_name = new string[dtbrd.Rows.Count];
-                    DataTable dt_brd = new DataTable();
-                    for (int i = 0; i < dtbrd.Rows.Count; i++)
-                    {
-
-                        brand_id[i] = dtbrd.Rows[i][a].ToString();
-                        brd_name[i] = dtbrd.Rows[i][b].ToString();
                     }
                     if (dtgenname.Rows.Count > 0)
                     {

@@ -430,16 +430,13 @@ namespace TORTENOR {
             string json = "";
             string res = "";
 
-            HttpClient client = new HttpClient();
-            WebClient client1 = new WebClient();
+            WebClient client = new WebClient();
 
             try
             {
 
-                JsonConvert.SerializeObject(new user_det_apidata());
                 var urlApi = System.Configuration.ConfigurationManager.AppSettings["ApiLinkUrl"] ?? "https://applinks.example/apiLink/formulary_apipath.php";
-                res = client1.UploadString(urlApi, json);
-                DataTable dt = new DataTable();
+                res = client.UploadString(urlApi, json);
 
 
                 JavaScriptSerializer json1 = new JavaScriptSerializer();
@@ -485,8 +482,6 @@ namespace TORTENOR {
                         #endregion
                         if (res1 > 0)
                         {
-                            json = "";
-                            DataTable dt1 = new DataTable();
                             return 1;
                         }
                     }

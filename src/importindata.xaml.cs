@@ -138,8 +138,7 @@ namespace TORTENOR
                     // TableExists returns true when the table is absent. The create statement is
                     // therefore built only when Profile does not exist yet. Otherwise TableQuery
                     // stays empty.
-                    Boolean myTablebool = TableExists("Profile", constring);
-                    if (myTablebool)
+                    if (TableExists("Profile", constring))
                     {
                         TableQuery = "create table Profile (user_id INTEGER NOT NULL PRIMARY KEY  UNIQUE, user_type INTEGER NOT NULL DEFAULT 0, user_authkey  TEXT NOT NULL DEFAULT 0 , user_otp NUMERIC NOT NULL, user_name TEXT NOT NULL , user_jaldelix_no TEXT NOT NULL , user_add TEXT NOT NULL , user_city TEXT NOT NULL, user_pin TEXT NOT NULL , user_state TEXT NOT NULL, user_country  TEXT NOT NULL, user_image  TEXT NOT NULL, user_email  TEXT NOT NULL , user_mobile NUMERIC NOT NULL , user_sub TEXT NOT NULL )";
                     }
