@@ -26,10 +26,10 @@ namespace TORTENOR
 		String getFolderPath = "";
 
 		/// <summary>
-		/// Builds the page for one topic_mas row; type is the topic Id. Any failure while loading
+		/// Builds the page for one topic_mas row, chosen by its Id. Any failure while loading
 		/// is shown in a message box and the page stays empty.
 		/// </summary>
-		public General_Info(int type)
+		public General_Info(int id)
 		{
 
 			try
@@ -39,7 +39,7 @@ namespace TORTENOR
 				// only, not just this page.
 				System.Net.ServicePointManager.Expect100Continue = true;
 				System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-				Bind_geninfo(type);
+				Bind_geninfo(id);
 			}
 			catch (Exception ex)
 			{
@@ -47,21 +47,21 @@ namespace TORTENOR
 			}
 		}
 
-		private void Bind_geninfo(int type)
+		private void Bind_geninfo(int id)
 		{
 			try
 			{
-				string rtfText = "";
+				string topicHtml = "";
 				// The Id is an int, so the concatenated SQL can only carry a number. When no row
-				// matches, rtfText stays empty and a blank page is written and shown.
-				string strSQL = "Select Topic_htm  from topic_mas where Id= " + type + " ";
+				// matches, topicHtml stays empty and a blank page is written and shown.
+				string strSQL = "Select Topic_htm  from topic_mas where Id= " + id + " ";
 				string tableName = "topic_mas";
 
 				DataTable oTbl = _sql.Get_DataTable(strSQL, tableName);
 
 				if (oTbl.Rows.Count > 0)
 				{
-					rtfText = oTbl.Rows[0]["Topic_htm"].ToString();
+					topicHtml = oTbl.Rows[0]["Topic_htm"].ToString();
 				}
 
 				// This FlowDocument and its reader are built but never attached to the page; the
@@ -69,7 +69,7 @@ namespace TORTENOR
 				FlowDocument rtb = new FlowDocument();
 
 				Paragraph para = new Paragraph();
-				para.Inlines.Add(new Run(rtfText));
+				para.Inlines.Add(new Run(topicHtml));
 
 				rtb.Blocks.Add(para);
 				FlowDocumentReader flowDocumentReader = new FlowDocumentReader();
@@ -88,7 +88,7 @@ namespace TORTENOR
 					// encoding of non-ASCII topic text.
 					using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
 					{
-						sw.WriteLine(rtfText);
+						sw.WriteLine(topicHtml);
 					}
 				}
 
@@ -128,7 +128,7 @@ namespace TORTENOR
 			{
 				Button btn = sender as Button;
 
-				string rtfText = "";
+				string topicHtml = "";
 				int bid = Convert.ToInt32(btn.Tag);
 
 				string strSQL = "Select Topic_htm  from topic_mas where Id= " + bid + " ";
@@ -138,7 +138,7 @@ namespace TORTENOR
 
 				if (oTbl.Rows.Count > 0)
 				{
-					rtfText = oTbl.Rows[0]["Topic_htm"].ToString();
+					topicHtml = oTbl.Rows[0]["Topic_htm"].ToString();
 				}
 
 				string systemDocuments = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -148,7 +148,7 @@ namespace TORTENOR
 				// mark. Close must run before Source is set, or the browser may read a partly
 				// written file.
 				System.IO.StreamWriter file = new System.IO.StreamWriter(Path.Combine(systemDocuments, "JALDELIX_html.html"));
-				file.Write(rtfText);
+				file.Write(topicHtml);
 
 				file.Close();
 				Geninfo_browser.Source = new Uri(getFolderPath + "/JALDELIX_html.html");

@@ -43,8 +43,8 @@ namespace TORTENOR
 		{
 			try
 			{
-                Master ac = new Master();
-                ac.Show();
+                Master main = new Master();
+                main.Show();
                 popup_splash.IsOpen = false;
                 // Hides the original main window rather than closing it, so the application stays
                 // alive. Application.Current.MainWindow still points to it.

@@ -42,65 +42,65 @@ namespace TORTENOR
         /// </summary>
         private void btn_edtmsg_Click(object sender, RoutedEventArgs e)
         {
-            int type = 2;
+            int id = 2;
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
             // A new page is created and navigated to on each click, so the Frame's back history
             // grows with every topic opened.
-            General_Info GI_Page = new General_Info(type);
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 
         private void btn_isp_persd_Click(object sender, RoutedEventArgs e)
         {
-            int type = 3;
+            int id = 3;
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(type);
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 
 
         private void btn_gensec_Click(object sender, RoutedEventArgs e)
         {
-            int type = 4;
+            int id = 4;
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(type);
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 
         private void btn_jaldelix_chrpersn_Click(object sender, RoutedEventArgs e)
         {
-            int type = 5;
+            int id = 5;
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(type);
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 
         private void btn_jaldelix_sec_Click(object sender, RoutedEventArgs e)
         {
-            int type = 8;
+            int id = 8;
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(type);
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 
 
         private void btn_contributor_Click(object sender, RoutedEventArgs e)
         {
-            int type = 9;
+            int id = 9;
 
             Main.Visibility = Visibility.Visible;
             Main.BorderThickness = new Thickness(1, 1, 1, 1);
-            General_Info GI_Page = new General_Info(type);
+            General_Info GI_Page = new General_Info(id);
             Main.NavigationService.Navigate(GI_Page);
         }
 

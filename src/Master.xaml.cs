@@ -27,11 +27,8 @@ namespace TORTENOR
     /// </summary>
     public partial class Master : Window
     {
-        private int flag;
         private int submenu_flag;
-        private int x = -3200;
-        private int m = 5, n = 5, o = 5;
-        private int y = 1;
+        private int footer_margin = -3200;
 
         private string websiteurl = "";
         sqlitehelper _sql = new sqlitehelper();
@@ -179,11 +176,11 @@ namespace TORTENOR
         {
             try
             {
-                lblFooter.Margin = new Thickness(0, 0, x, 0);
-                x++;
-                if (x >= 1200)
+                lblFooter.Margin = new Thickness(0, 0, footer_margin, 0);
+                footer_margin++;
+                if (footer_margin >= 1200)
                 {
-                    x = -3200;
+                    footer_margin = -3200;
                 }
             }
             catch (Exception ex)

@@ -439,8 +439,8 @@ namespace TORTENOR {
                 res = client.UploadString(urlApi, json);
 
 
-                JavaScriptSerializer json1 = new JavaScriptSerializer();
-                dynamic jSonObject = json1.Deserialize<dynamic>(res);
+                JavaScriptSerializer js = new JavaScriptSerializer();
+                dynamic jSonObject = js.Deserialize<dynamic>(res);
                 string appversion = "";
                 foreach (dynamic value in jSonObject)
                 {
