@@ -17,8 +17,6 @@ namespace TORTENOR
     /// </summary>
     class sqlitehelper
     {
-        System.Data.SqlClient.SqlDataReader dr;
-        DataSet ds;
         SQLiteDataAdapter adp;
         SQLiteCommand cmd;
         DataTable dt = new DataTable();
